@@ -14,7 +14,7 @@ namespace converter
             {
                 // Step of 5.625 degrees gives one full sine cycle every 64 entries (5.625 × 64 =
                 // 360), so the 256 entries hold four cycles with amplitude 8.
-                output[i] = (byte)Math.Round((double)0 + (double)((double)8 * Math.Sin(5.625 * i * (Math.PI / 180))));
+                output[i] = (byte)(sbyte)Math.Round((double)0 + (double)((double)8 * Math.Sin(5.625 * i * (Math.PI / 180))));
             }
 
 
