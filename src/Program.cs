@@ -151,8 +151,9 @@ namespace converter
                 else
                 {
                     // Other sizes are read as strips 12 pixels wide of 120 pixels each. Strip a
-                    // fills its own 240-byte block, and its second copy starts 121 bytes in.
-                    int amt = pixels / 120;
+                    // fills its own 240-byte block, and its second copy starts 121 bytes in. No
+                    // more strips are read than fit across the image width.
+                    int amt = Math.Min(pixels / 120, image.Width / 12);
                     for (int a = 0; a < amt; a++)
                     {
                         cur = 0;
@@ -168,13 +169,13 @@ namespace converter
                                         if (cur % 2 == 0)
                                         {
                                             tileData[(240 * a) + cur] = (byte)(l + 64);
-                                            if ((240 * a) + cur + 120 + 1 < pixels * 2)
+                                            if (cur + 120 + 1 < 240)
                                                 tileData[(240 * a) + cur + 120 + 1] = (byte)((l * 8) + 64);
                                         }
                                         else
                                         {
                                             tileData[(240 * a) + cur] = (byte)((l * 8) + 64);
-                                            if ((240 * a) + cur + 120 + 1 < pixels * 2)
+                                            if (cur + 120 + 1 < 240)
                                                 tileData[cur + (240 * a) + 120 + 1] = (byte)(l + 64);
                                         }
 

@@ -127,6 +127,19 @@ namespace converter.Tests
             Assert.Equal(1 * 8 + 64, tiles[241]);
             Assert.Equal(2 * 8 + 64, tiles[361]);
             Assert.Equal(1 + 64, tiles[362]);
+
+            // A strip's last pixel keeps its second copy out of the next strip.
+            tiles = File.ReadAllBytes(Path.Combine(Run(24, 10, image =>
+            {
+                image.SetPixel(11, 9, Color.FromArgb(255, 0, 0));
+                image.SetPixel(12, 0, Gray);
+            }), "image.png.bin"));
+            Assert.Equal(0, tiles[240]);
+
+            // A strip taller than 10 rows is still read within the image width.
+            tiles = File.ReadAllBytes(Path.Combine(Run(12, 20, image => image.SetPixel(0, 0, Color.FromArgb(255, 0, 0))), "image.png.bin"));
+            Assert.Equal(480, tiles.Length);
+            Assert.Equal(2 + 64, tiles[0]);
         }
     }
 }
