@@ -14,7 +14,7 @@ namespace converter
             {
                 // Step of 5.625 degrees gives one full sine cycle every 64 entries (5.625 × 64 =
                 // 360), so the 256 entries hold four cycles with amplitude 8.
-                output[i] = (byte)(sbyte)Math.Round((double)0 + (double)((double)8 * Math.Sin(5.625 * i * (Math.PI / 180))));
+                output[i] = (byte)(sbyte)Math.Round(8 * Math.Sin(5.625 * i * (Math.PI / 180)));
             }
 
 
@@ -30,7 +30,7 @@ namespace converter
             {
                 // Step of 3.75 degrees over 24 entries covers a quarter wave (3.75 × 24 = 90). It
                 // rises from 0 to 24 at i = 23 (24 × sin 86.25° ≈ 23.95).
-                output[i] = (byte)Math.Round((double)0 + (double)((double)24 * Math.Sin(3.75 * i * (Math.PI / 180))));
+                output[i] = (byte)Math.Round(24 * Math.Sin(3.75 * i * (Math.PI / 180)));
             }
 
 
