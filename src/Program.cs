@@ -51,8 +51,8 @@ namespace converter
             // bits 3–5. For example, blue then red gives 1 + 2 × 8 + 64 = 81.
             if (pixels == 96)
             {
-                tileData = new byte[(image.Width * image.Height) / 2];
-                rawData = new byte[(image.Width * image.Height) / 2];
+                tileData = new byte[pixels / 2];
+                rawData = new byte[pixels / 2];
                 for (int y = 0; y < image.Height; y++)
                 {
                     for (int x = 0; x < 6; x++)
@@ -110,7 +110,7 @@ namespace converter
             {
                 // Two bytes are reserved per pixel: a first copy at cur and a second copy in the
                 // upper half.
-                tileData = new byte[image.Width * image.Height * 2];
+                tileData = new byte[pixels * 2];
 
                 if (pixels == 120)
                 {
