@@ -40,7 +40,7 @@ namespace converter
 
             Bitmap image = new Bitmap(args[0]);
             byte[] tileData;
-            byte[] rawData;
+            byte[] shiftedData;
 
             int cur = 0;
 
@@ -52,7 +52,7 @@ namespace converter
             if (pixels == 96)
             {
                 tileData = new byte[pixels / 2];
-                rawData = new byte[pixels / 2];
+                shiftedData = new byte[pixels / 2];
                 for (int y = 0; y < image.Height; y++)
                 {
                     for (int x = 0; x < 6; x++)
@@ -75,7 +75,7 @@ namespace converter
                             }
                         }
 
-                        // rawData holds the same packing shifted one pixel right, pairing pixels
+                        // shiftedData holds the same packing shifted one pixel right, pairing pixels
                         // (1,2), (3,4) and so on. The last pair has no right neighbour and is
                         // padded with black.
                         curColor = image.GetPixel(x * 2 + 1, y);
@@ -83,7 +83,7 @@ namespace converter
                         {
                             if (curColor == convertColors[l])
                             {
-                                rawData[cur] = (byte)(l + 64);
+                                shiftedData[cur] = (byte)(l + 64);
                             }
                         }
                         if (x < 5)
@@ -95,7 +95,7 @@ namespace converter
                         {
                             if (curColor == convertColors[l])
                             {
-                                rawData[cur] += (byte)(l * 8);
+                                shiftedData[cur] += (byte)(l * 8);
                             }
                         }
                         cur++;
@@ -104,7 +104,7 @@ namespace converter
                
 
                 File.WriteAllBytes(args[0] + ".bin", tileData);
-                File.WriteAllBytes(args[0] + "2.bin", rawData);
+                File.WriteAllBytes(args[0] + "2.bin", shiftedData);
             }
             else
             {
